@@ -1,0 +1,6 @@
+namespace GALREVAN.TrackingMng.DB.Configs;
+
+public class TrackingDbSettings
+{
+    public string ConnectionString { get; set; }
+}
