@@ -1,5 +1,6 @@
 // Stand-in for the maker's framework (GALREVAN.Framework.DB.Extensions), which is not served:
 // sorting and paging of an EF Core query, run in the database.
+using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.EntityFrameworkCore;
@@ -18,7 +19,7 @@ public static class QueryableExtensions
         if (!string.IsNullOrEmpty(sort))
         {
             IOrderedQueryable<T> ordered = null;
-            foreach (var key in sort.Split(',', System.StringSplitOptions.RemoveEmptyEntries))
+            foreach (var key in sort.Split(',', StringSplitOptions.RemoveEmptyEntries))
             {
                 var descending = key.StartsWith('-');
                 var name = key.TrimStart('-', '+');
