@@ -45,12 +45,11 @@ namespace GALREVAN.TrackingMng.Business
         {
             var query = BuildQuery(applicationId, queryModel);
             var sort = string.Empty;
-            // An empty sort or "-LastModifiedOnDate" both order ascending by LastModifiedOnDate
-            // and pass an empty sort string to GetPagedAsync, so neither requests descending order
-            // here.
+            // An empty sort or "-LastModifiedOnDate" both order descending by LastModifiedOnDate
+            // and pass an empty sort string to GetPagedAsync.
             if (string.IsNullOrWhiteSpace(queryModel.Sort) || queryModel.Sort.Equals("-LastModifiedOnDate"))
             {
-                query = query.OrderBy(x => x.LastModifiedOnDate);
+                query = query.OrderByDescending(x => x.LastModifiedOnDate);
             }
             else
             {
@@ -70,21 +69,18 @@ namespace GALREVAN.TrackingMng.Business
                 .FirstOrDefaultAsync(x => x.ApplicationId == applicationId && x.Id == id);
         }
 
-        /// <summary>
-        /// Matches on Url only; the application argument is not applied, so rows from every
-        /// application with that Url are returned.
-        /// </summary>
         public virtual async Task<List<GoogleTrackingEntity>> FindByUrlAsync(Guid application, string url)
         {
             return await _dbContext.GoogleTrackings
                 .AsNoTracking()
-                .Where(x => x.Url == url)
+                .Where(x => x.ApplicationId == application && x.Url == url)
                 .ToListAsync();
         }
 
         /// <summary>
-        /// Inserts rows with an empty Id and updates rows whose Id is found for this application;
-        /// all changes are written in a single SaveChangesAsync at the end.
+        /// Gives rows with an empty Id their daily Id, updates rows whose Id is found for this
+        /// application and inserts the others; all changes are written in a single SaveChangesAsync
+        /// at the end.
         /// </summary>
         public virtual async Task<IEnumerable<GoogleTrackingEntity>> SaveAsync(Guid applicationId, IEnumerable<GoogleTrackingEntity> googleTrackings, Guid actorId)
         {
@@ -97,6 +93,7 @@ namespace GALREVAN.TrackingMng.Business
                 if (googleTracking.Id == Guid.Empty)
                 {
                     googleTracking.Id = TrackingHelper.BuildGoogleTrackingId(googleTracking, applicationId);
+                    entity = await FindAsync(applicationId, googleTracking.Id);
                 }
                 else
                 {
@@ -125,6 +122,8 @@ namespace GALREVAN.TrackingMng.Business
                 }
             }
             await _dbContext.SaveChangesAsync();
+            // Saved rows are let go, so a later save in this scope can load and update them.
+            _dbContext.ChangeTracker.Clear();
             return updates;
         }
 
@@ -177,7 +176,7 @@ namespace GALREVAN.TrackingMng.Business
 
         /// <summary>
         /// Runs a report of screenPageViews per pagePath for the requested dates; returns null on a
-        /// null response or any exception, so callers must handle null.
+        /// null response and throws any exception on to the caller.
         /// </summary>
         public virtual async Task<IEnumerable<GoogleTrackingEntity>> GetDataTracking(Guid applicationId, GoogleTrackingRequestModel model)
         {
@@ -240,7 +239,7 @@ namespace GALREVAN.TrackingMng.Business
                         if (!string.IsNullOrEmpty(screenPageViews))
                         {
                             // Convert.ToInt32 throws on a non-numeric or over-Int32 value, which
-                            // the outer catch turns into a null result for the whole report.
+                            // fails the whole report.
                             track.ScreenPageViews = Convert.ToInt32(screenPageViews);
                         }
                     }
@@ -255,7 +254,7 @@ namespace GALREVAN.TrackingMng.Business
             }
             catch (Exception )
             {
-                return null;
+                throw;
             }
         }
 

@@ -46,8 +46,7 @@ namespace GALREVAN.TrackingMng.Business
             model.FromDate = model.FromDate.Date;
             model.ToDate = model.ToDate.Date;
 
-            // GetDataTracking can return null on failure; the foreach below would then throw
-            // NullReferenceException.
+            // GetDataTracking throws on failure, so the import stops with the cause.
             var googleTrackings = await _googleTrackingRepository.GetDataTracking(applicationId, model);
 
             foreach (var googleTracking in googleTrackings)

@@ -68,11 +68,11 @@ namespace GALREVAN.TrackingMng.Business
         {
             var query = BuildQuery(applicationId, queryModel);
             var sort = string.Empty;
-            // Both an empty sort and "-LastModifiedOnDate" give ascending order by
+            // Both an empty sort and "-LastModifiedOnDate" give descending order by
             // LastModifiedOnDate with no further sort string.
             if (string.IsNullOrWhiteSpace(queryModel.Sort) || queryModel.Sort.Equals("-LastModifiedOnDate"))
             {
-                query = query.OrderBy(x => x.LastModifiedOnDate);
+                query = query.OrderByDescending(x => x.LastModifiedOnDate);
             }
             else
             {
@@ -97,8 +97,8 @@ namespace GALREVAN.TrackingMng.Business
         }
 
         /// <summary>
-        /// Inserts rows with an empty Id and updates matching rows; all changes are written in one
-        /// SaveChangesAsync.
+        /// Gives rows with an empty Id their daily Id, updates matching rows and inserts the others;
+        /// all changes are written in one SaveChangesAsync.
         /// </summary>
         public virtual async Task<IEnumerable<ObjectTrackingEntity>> SaveAsync(Guid applicationId, IEnumerable<ObjectTrackingEntity> objectTrackings, Guid actorId)
         {
@@ -109,6 +109,7 @@ namespace GALREVAN.TrackingMng.Business
                 if (objectTracking.Id == Guid.Empty)
                 {
                     objectTracking.Id = TrackingHelper.BuildObjectTrackingId(objectTracking, applicationId);
+                    entity = await FindAsync(applicationId, objectTracking.Id);
                 }
                 else
                 {
@@ -141,6 +142,8 @@ namespace GALREVAN.TrackingMng.Business
                 }
             }
             await _dbContext.SaveChangesAsync();
+            // Saved rows are let go, so a later save in this scope can load and update them.
+            _dbContext.ChangeTracker.Clear();
             return updates;
         }
 

@@ -77,10 +77,11 @@ public class GoogleTrackingTests : IDisposable
     }
 
     [Fact]
-    public async Task GetDataTracking_WithoutCredentialsFile_AnswersNull()
+    public async Task GetDataTrackingAndSaveAsync_WithoutCredentialsFile_ThrowItsCause()
     {
-        Assert.Null(await _host.Resolve<IGoogleTrackingRepository>().GetDataTracking(TrackingHost.AppA,
+        await Assert.ThrowsAsync<FileNotFoundException>(() => _host.Resolve<IGoogleTrackingRepository>().GetDataTracking(TrackingHost.AppA,
             new GoogleTrackingRequestModel { PropertyId = "123", FromDate = new DateTime(2026, 12, 1), ToDate = new DateTime(2026, 12, 2) }));
+        await Assert.ThrowsAsync<FileNotFoundException>(() => ImportAsync(new DateTime(2026, 12, 2)));
     }
 
     // Application A: /news/1 (1), /news/2 (2), /about (3), saved in that order; application B: /news/1 (10).
@@ -95,6 +96,17 @@ public class GoogleTrackingTests : IDisposable
         await _host.Resolve<IGoogleTrackingRepository>().SaveAsync(TrackingHost.AppB,
             new[] { new GoogleTrackingEntity { Url = "/news/1", ScreenPageViews = 10, CreatedOnDate = new DateTime(2026, 12, 1) } }, Actor.UserId);
         return saved;
+    }
+
+    [Fact]
+    public async Task SaveAsync_WithoutId_TheSameDayAgainInOneScope_UpdatesTheRow()
+    {
+        var repository = _host.Resolve<IGoogleTrackingRepository>();
+        await repository.SaveAsync(TrackingHost.AppA, new[] { new GoogleTrackingEntity { Url = "/about", ScreenPageViews = 3 } }, Actor.UserId);
+
+        await repository.SaveAsync(TrackingHost.AppA, new[] { new GoogleTrackingEntity { Url = "/about", ScreenPageViews = 30 } }, Actor.UserId);
+
+        Assert.Equal(30, Assert.Single(await _host.Resolve<IGoogleTrackingService>().ListAllAsync(TrackingHost.AppA, new())).ScreenPageViews);
     }
 
     public static TheoryData<string, GoogleTrackingQueryModel, int[]> Filters => new()
@@ -118,7 +130,7 @@ public class GoogleTrackingTests : IDisposable
     }
 
     [Fact]
-    public async Task GetAllAsync_DescendingLastModifiedSort_PagesInAscendingOrder()
+    public async Task GetAllAsync_DescendingLastModifiedSort_PagesTheLastModifiedFirst()
     {
         await SeedAsync();
 
@@ -126,11 +138,11 @@ public class GoogleTrackingTests : IDisposable
             new() { CurrentPage = 1, PageSize = 2, Sort = "-LastModifiedOnDate" });
 
         Assert.Equal(3, page.TotalCount);
-        Assert.Equal(new[] { "/news/1", "/news/2" }, page.Items.Select(r => r.Url));
+        Assert.Equal(new[] { "/about", "/news/2" }, page.Items.Select(r => r.Url));
     }
 
     [Fact]
-    public async Task FindAsyncAndFindByUrlAsync_FindStoredRows()
+    public async Task FindAsyncAndFindByUrlAsync_FindStoredRowsOfTheApplication()
     {
         var saved = await SeedAsync();
         var repository = _host.Resolve<IGoogleTrackingRepository>();
@@ -138,6 +150,6 @@ public class GoogleTrackingTests : IDisposable
         Assert.Equal("/news/2", (await repository.FindAsync(TrackingHost.AppA, saved[1].Id)).Url);
         Assert.Null(await repository.FindAsync(TrackingHost.AppB, saved[1].Id));
         var byUrl = await ((GoogleTrackingRepository)repository).FindByUrlAsync(TrackingHost.AppA, "/news/1");
-        Assert.Equal(new[] { 1, 10 }, byUrl.Select(r => r.ScreenPageViews).Order());
+        Assert.Equal(1, Assert.Single(byUrl).ScreenPageViews);
     }
 }

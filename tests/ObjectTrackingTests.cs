@@ -68,6 +68,18 @@ public class ObjectTrackingTests : IDisposable
         Assert.Equal((Actor.UserId, editor.UserId), (row.CreatedByUserId, row.LastModifiedByUserId));
     }
 
+    [Fact]
+    public async Task SaveAsync_WithoutId_TheSameDayAgainInOneScope_UpdatesTheRow()
+    {
+        var service = _host.Resolve<IObjectTrackingService>();
+        await service.SaveAsync(TrackingHost.AppA, Record(O1, "C1", "One", "product", 3), Actor);
+
+        await service.SaveAsync(TrackingHost.AppA, Record(O1, "C1", "One", "product", 9), Actor);
+
+        var rows = await _host.Resolve<IObjectTrackingService>().ListAllAsync(TrackingHost.AppA, new());
+        Assert.Equal(9, Assert.Single(rows).PageViews);
+    }
+
     public static TheoryData<string, ObjectTrackingQueryModel, int[]> Filters => new()
     {
         { "none, within one application", new(), new[] { 2, 4, 5, 7 } },
@@ -102,6 +114,19 @@ public class ObjectTrackingTests : IDisposable
 
         Assert.Equal(4, page.TotalCount);
         Assert.Equal(new[] { 4, 2 }, page.Items.Select(r => r.PageViews));
+    }
+
+    [Fact]
+    public async Task GetAllAsync_ByDefault_PagesTheLastModifiedFirst()
+    {
+        foreach (var views in new[] { 1, 2, 3 })
+        {
+            await _host.Resolve<IObjectTrackingService>().SaveAsync(TrackingHost.AppA, Record(O1, "C1", "One", "product", views, new DateTime(2026, 12, views)), Actor);
+        }
+
+        var page = await _host.Resolve<IObjectTrackingService>().GetAllAsync(TrackingHost.AppA, new() { PageSize = 2 });
+
+        Assert.Equal(new[] { 3, 2 }, page.Items.Select(r => r.PageViews));
     }
 
     [Fact]
