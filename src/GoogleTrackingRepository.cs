@@ -212,7 +212,7 @@ namespace GALREVAN.TrackingMng.Business
                 {
                     return null;
                 }
-                var respones = new List<GoogleTrackingEntity>();
+                var googleTrackings = new List<GoogleTrackingEntity>();
                 foreach (var row in response.Rows)
                 {
                     var track = new GoogleTrackingEntity();
@@ -222,13 +222,13 @@ namespace GALREVAN.TrackingMng.Business
                     track.ApplicationId = applicationId;
                     if (row.DimensionValues != null && row.DimensionValues.Any())
                     {
-                        var title = row.DimensionValues.FirstOrDefault()?.Value;
+                        var pagePath = row.DimensionValues.FirstOrDefault()?.Value;
 
-                        if (!string.IsNullOrEmpty(title))
+                        if (!string.IsNullOrEmpty(pagePath))
                         {
                             // An empty page path leaves Url null; the service later skips such
                             // rows.
-                            track.Url = title;
+                            track.Url = pagePath;
                         }
                     }
 
@@ -247,10 +247,10 @@ namespace GALREVAN.TrackingMng.Business
                     // Built after Url and CreatedOnDate are set, so the Id depends on the
                     // filled-in fields.
                     track.Id = TrackingHelper.BuildGoogleTrackingId(track, applicationId);
-                    respones.Add(track);
+                    googleTrackings.Add(track);
                 }
 
-                return respones;
+                return googleTrackings;
             }
             catch (Exception )
             {
