@@ -69,11 +69,11 @@ namespace GALREVAN.TrackingMng.Business
                 .FirstOrDefaultAsync(x => x.ApplicationId == applicationId && x.Id == id);
         }
 
-        public virtual async Task<List<GoogleTrackingEntity>> FindByUrlAsync(Guid application, string url)
+        public virtual async Task<List<GoogleTrackingEntity>> FindByUrlAsync(Guid applicationId, string url)
         {
             return await _dbContext.GoogleTrackings
                 .AsNoTracking()
-                .Where(x => x.ApplicationId == application && x.Url == url)
+                .Where(x => x.ApplicationId == applicationId && x.Url == url)
                 .ToListAsync();
         }
 
